@@ -171,7 +171,7 @@ namespace Structurs
             public LISTBOX ListMat;
             #region Настройки цветовой палитры
             /// <summary>
-            /// Three palettes are stored back to back; each Palette_ is 44 UInt16 values, 88 bytes.
+            /// Three palettes are stored back to back; each Palette_ is 41 UInt16 values, 82 bytes.
             /// </summary>
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public Palette_[] Palette;
