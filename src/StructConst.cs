@@ -86,7 +86,7 @@ namespace Structurs
             /// or misaligns when marshalled, so every ByValArray must be allocated at exactly its
             /// declared size before conversion.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = MAX_LEN_POLINOM)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = MAX_NUMB_POLINOMS)]
             private _Polynom[] Polynom;
             #endregion
 

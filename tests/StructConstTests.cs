@@ -52,12 +52,12 @@ public class StructConstTests
         Assert.Equal(40, Marshal.SizeOf<StructConst.LISTBOX>());
         Assert.Equal(10, (int)Marshal.OffsetOf<StructConst.LISTBOX>("list"));
         Assert.Equal(82, Marshal.SizeOf<StructConst.Palette_>());
-        Assert.Equal(120, Marshal.SizeOf<StructConst.Param>());
-        Assert.Equal(119, (int)Marshal.OffsetOf<StructConst.Param>("CRC"));
+        Assert.Equal(2712, Marshal.SizeOf<StructConst.Param>());
+        Assert.Equal(11 + 11 + 1 + StructConst.MAX_NUMB_POLINOMS * 32, (int)Marshal.OffsetOf<StructConst.Param>("CRC"));
         Assert.Equal(651, Marshal.SizeOf<StructConst.SYS_>());
         Assert.Equal(22041, Marshal.SizeOf<StructConst._Measure>());
         Assert.Equal(23058, Marshal.SizeOf<StructConst.Config_>());
-        Assert.Equal(24980, Marshal.SizeOf<StructConst.Series_>());
+        Assert.Equal(27572, Marshal.SizeOf<StructConst.Series_>());
     }
 
     [Fact]
